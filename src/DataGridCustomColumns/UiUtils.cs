@@ -73,6 +73,9 @@ namespace DataGridCustomColumns
 			int position = ts.GridColumnStyles.IndexOf(existingColumn);
 			DataGridTableStyleRemoveColumn(ts,columnName);
 			DataGridTableStyleInsertColumnAt(ts,myComboColumn,position);
+			// Re-add the style so that the grid binds the new column to its data:
+			dataGrid.TableStyles.Remove(ts);
+			dataGrid.TableStyles.Add(ts);
 			return ts;
 		}
 		public static DataGridTableStyle ReplaceTypeWithAndOrCombo(DataGrid dataGrid, string columnName)
