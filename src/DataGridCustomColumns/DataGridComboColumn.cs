@@ -47,6 +47,7 @@ namespace DataGridCustomColumns
 			{
 				_bIsComboBound = true;
 				this.DataGridTableStyle.DataGrid.Controls.Add(_cboColumn);
+				_cboColumn.BindingContext = this.DataGridTableStyle.DataGrid.BindingContext;
 			}
 			_iRowNum = rowNum;
 			_cmSource = source;
