@@ -17,18 +17,18 @@ namespace DataGridCustomColumns
 			}
 			else
 			{
-				int np=gridStyle.GridColumnStyles.Count;
-				object[]cs=new object[np];
-				gridStyle.GridColumnStyles.CopyTo(cs,0);
+				int columnCount=gridStyle.GridColumnStyles.Count;
+				object[]columns=new object[columnCount];
+				gridStyle.GridColumnStyles.CopyTo(columns,0);
 				gridStyle.GridColumnStyles.Clear();
 				int j=0;
-				foreach (object i in cs)
+				foreach (DataGridColumnStyle column in columns)
 				{
 					if (j==index)
 					{
 						gridStyle.GridColumnStyles.Add(newColumn);
 					}
-					gridStyle.GridColumnStyles.Add((DataGridColumnStyle)i);
+					gridStyle.GridColumnStyles.Add(column);
 					j++;
 				}
 			}
